@@ -65,6 +65,7 @@ namespace LanguageFolderCleaner
         public void Dispose()
         {
             refreshTimer.Stop();
+            refreshTimer.Elapsed -= RefreshTask;
             client.Dispose();
             handler.Dispose();
         }
