@@ -103,7 +103,7 @@ namespace MailServerStub
             {
                 if (Caller(request)?.IsAdmin != true)
                     return Results.Unauthorized();
-                if (!Accounts().Any(a => a.email.Equals(email, StringComparison.OrdinalIgnoreCase)))
+                if (FindAccount(email) == null)
                     return Results.NotFound();
 
                 (string access, string refresh) = StartSession(email, false);
@@ -180,8 +180,7 @@ namespace MailServerStub
                     return Results.NotFound(new { success = false, message = $"Unknown folder: {input.Folder}" });
 
                 // A folder goes with its subfolders.
-                SeedAccount owner = Accounts().First(a => a.email.Equals(input.OwnerEmailAddress, StringComparison.OrdinalIgnoreCase)).account;
-                owner.folders.RemoveAll(f => f == folder || f.path.StartsWith(folder.path + "\\", StringComparison.OrdinalIgnoreCase));
+                FindAccount(input.OwnerEmailAddress).folders.RemoveAll(f => f == folder || f.path.StartsWith(folder.path + "\\", StringComparison.OrdinalIgnoreCase));
                 Console.WriteLine($"Deleted folder {input.OwnerEmailAddress} {folder.path}");
                 return Results.Ok(new { success = true });
             });
@@ -216,6 +215,12 @@ namespace MailServerStub
             => store.domains.SelectMany(d => d.accounts.Select(a => (a.userName + "@" + d.name, a)));
 
         /// <summary>
+        /// The account with the given email address, null if there is none
+        /// </summary>
+        private static SeedAccount FindAccount(string email)
+            => Accounts().FirstOrDefault(a => a.email.Equals(email, StringComparison.OrdinalIgnoreCase)).account;
+
+        /// <summary>
         /// The owner's folder at the given path, if the caller owns it or it is shared with the caller
         /// </summary>
         private static SeedFolder FindFolder(Session caller, string ownerEmail, string path)
@@ -223,8 +228,7 @@ namespace MailServerStub
             if (ownerEmail == null || path == null)
                 return null;
 
-            SeedAccount owner = Accounts().FirstOrDefault(a => a.email.Equals(ownerEmail, StringComparison.OrdinalIgnoreCase)).account;
-            SeedFolder folder = owner?.folders.FirstOrDefault(f => f.path.Equals(path, StringComparison.OrdinalIgnoreCase));
+            SeedFolder folder = FindAccount(ownerEmail)?.folders.FirstOrDefault(f => f.path.Equals(path, StringComparison.OrdinalIgnoreCase));
             bool allowed = ownerEmail.Equals(caller.User, StringComparison.OrdinalIgnoreCase)
                 || folder?.sharedWith.Contains(caller.User, StringComparer.OrdinalIgnoreCase) == true;
             return allowed ? folder : null;
