@@ -44,7 +44,8 @@ namespace LanguageFolderCleaner
                         return;
                     }
                 }
-                Process(loginHandler);
+                if (loginHandler != null)
+                    Process(loginHandler);
             }
             finally
             {
@@ -186,7 +187,17 @@ namespace LanguageFolderCleaner
                 if (messages != null && messages.Length > 0)
                 {
                     Console.WriteLine($"  Moving {messages.Length} messages...");
-                    handler.MoveMesages(email, sourceFolder.path, destFolder.path, messages, userToken);
+                    try
+                    {
+                        handler.MoveMesages(email, sourceFolder.path, destFolder.path, messages, userToken);
+                    }
+                    catch
+                    {
+                        Console.ForegroundColor = ConsoleColor.Red;
+                        Console.WriteLine($"  Error moving messages for folder {folderName}. Aborting merge.");
+                        Console.ResetColor();
+                        return;
+                    }
                     Console.WriteLine($"  Move complete.");
                 }
                 else

@@ -142,6 +142,8 @@ namespace LanguageFolderCleaner
 
             string resp = SendHttpRequest(req);
             var output = JsonSerializer.Deserialize<MessageSearchOutput>(resp);
+            if (!output.success)
+                throw new Exception(output.message);
             return output.results.ToArray();
         }
 
@@ -235,6 +237,7 @@ namespace LanguageFolderCleaner
                 requestTask.Wait();
                 if (requestTask.IsFaulted)
                     throw new Exception("Unknown error");
+                requestTask.Result.EnsureSuccessStatusCode();
                 return ReadResponseContent(requestTask.Result);
             }
         }

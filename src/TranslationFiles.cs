@@ -62,7 +62,7 @@ namespace LanguageFolderCleaner
 
                 if (dictKey.EqualsInvariant("Alternates"))
                 {
-                    _altTranslations = JsonSerializer.Deserialize<Dictionary<string, List<string>>>(json, serializerOptions);
+                    _altTranslations = JsonSerializer.Deserialize<CaseInsensitiveStringDictionary<string, List<string>>>(json, serializerOptions);
                     continue;
                 }
 

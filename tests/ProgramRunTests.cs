@@ -61,6 +61,8 @@ namespace LanguageFolderCleaner.Tests
 
             try
             {
+                // Once: refreshes piling up at this interval would starve the thread pool.
+                timer.AutoReset = false;
                 timer.Interval = 500;
                 bool replaced = SpinWait.SpinUntil(() =>
                 {
@@ -74,6 +76,7 @@ namespace LanguageFolderCleaner.Tests
             finally
             {
                 timer.Stop();
+                timer.AutoReset = true;
                 timer.Interval = TimeSpan.FromMinutes(10).TotalMilliseconds;
             }
 
@@ -90,6 +93,19 @@ namespace LanguageFolderCleaner.Tests
 
             Exception ex = Assert.Throws<Exception>(() => handler.GetUsers("nowhere.example"));
             Assert.Equal("Unknown domain: nowhere.example", ex.Message);
+        }
+
+        [Fact]
+        public void MessageCalls_ServerRejectsUnknownFolder_Throw()
+        {
+            using var stub = new StubServer();
+            using var handler = new RemoteHandler(stub.Url, "admin", "admin-password");
+            handler.Validate();
+            string token = handler.ImpersonateUser("maria@example.com");
+
+            Assert.ThrowsAny<Exception>(() => handler.GetFolderEmailUids("maria@example.com", "Nowhere", token));
+            Assert.ThrowsAny<Exception>(() => handler.MoveMesages("maria@example.com", "Borradores", "Nowhere", new uint[] { 3 }, token));
+            Assert.Equal("3,4", string.Join(",", handler.GetFolderEmailUids("maria@example.com", "Borradores", token)));
         }
 
         /// <summary>

@@ -16,6 +16,7 @@ namespace LanguageFolderCleaner.Tests
             Assert.True(TranslationHelper.TryGetTranslationKey("BORRADORES", out string otherCase));
             Assert.Equal("DRAFTS", otherCase);
             Assert.False(TranslationHelper.TryGetTranslationKey("Recipes", out _));
+            Assert.True(TranslationFiles.Instance.AlternateTranslations.TryGetValue("junk e-mail", out _));
         }
     }
 }
