@@ -189,7 +189,7 @@ namespace LanguageFolderCleaner
                     Console.WriteLine($"  Moving {messages.Length} messages...");
                     try
                     {
-                        handler.MoveMesages(email, sourceFolder.path, destFolder.path, messages, userToken);
+                        handler.MoveMessages(email, sourceFolder.path, destFolder.path, messages, userToken);
                     }
                     catch
                     {

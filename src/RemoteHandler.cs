@@ -155,7 +155,7 @@ namespace LanguageFolderCleaner
             ImpersonateOutput impersonateOutput = JsonSerializer.Deserialize<ImpersonateOutput>(resp);
             return impersonateOutput?.impersonateAccessToken;
         }
-        public void MoveMesages(string emailAddress, string folderName, string destFolderName, uint[] uids, string impersonateToken)
+        public void MoveMessages(string emailAddress, string folderName, string destFolderName, uint[] uids, string impersonateToken)
         {
             #region Guards
             if (string.IsNullOrEmpty(impersonateToken))

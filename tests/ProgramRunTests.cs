@@ -104,7 +104,7 @@ namespace LanguageFolderCleaner.Tests
             string token = handler.ImpersonateUser("maria@example.com");
 
             Assert.ThrowsAny<Exception>(() => handler.GetFolderEmailUids("maria@example.com", "Nowhere", token));
-            Assert.ThrowsAny<Exception>(() => handler.MoveMesages("maria@example.com", "Borradores", "Nowhere", new uint[] { 3 }, token));
+            Assert.ThrowsAny<Exception>(() => handler.MoveMessages("maria@example.com", "Borradores", "Nowhere", new uint[] { 3 }, token));
             Assert.Equal("3,4", string.Join(",", handler.GetFolderEmailUids("maria@example.com", "Borradores", token)));
         }
 
