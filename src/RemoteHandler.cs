@@ -79,8 +79,8 @@ namespace LanguageFolderCleaner
             var httpContent = new StringContent(content);
             httpContent.Headers.ContentType = new System.Net.Http.Headers.MediaTypeHeaderValue("application/json");
             string url = $"{baseUrl}/api/v1/settings/sysadmin/domain-list-search";
-            string req = PostHttpContent(url, httpContent);
-            DomainSearchOutput result = JsonSerializer.Deserialize<DomainSearchOutput>(req);
+            string respContent = PostHttpContent(url, httpContent);
+            DomainSearchOutput result = JsonSerializer.Deserialize<DomainSearchOutput>(respContent);
             if (!result.success)
                 throw new Exception(result.message);
             return result.results;
@@ -94,8 +94,8 @@ namespace LanguageFolderCleaner
             httpContent.Headers.ContentType = new System.Net.Http.Headers.MediaTypeHeaderValue("application/json");
             httpContent.Headers.Add("X-SmarterMailDomain", domain);
             string url = $"{baseUrl}/api/v1/settings/domain/account-list-search";
-            string req = PostHttpContent(url, httpContent);
-            AccountSearchOutput result = JsonSerializer.Deserialize<AccountSearchOutput>(req);
+            string respContent = PostHttpContent(url, httpContent);
+            AccountSearchOutput result = JsonSerializer.Deserialize<AccountSearchOutput>(respContent);
 
             if (!result.success)
                 throw new Exception(result.message);
@@ -216,8 +216,8 @@ namespace LanguageFolderCleaner
             var httpContent = new StringContent(content);
             httpContent.Headers.ContentType = new System.Net.Http.Headers.MediaTypeHeaderValue("application/json");
             string url = $"{baseUrl}/api/v1/auth/authenticate-user";
-            string req = PostHttpContent(url, httpContent);
-            AuthOutput resp = JsonSerializer.Deserialize<AuthOutput>(req);
+            string respContent = PostHttpContent(url, httpContent);
+            AuthOutput resp = JsonSerializer.Deserialize<AuthOutput>(respContent);
 
             if (!resp.success || !resp.isAdmin)
                 throw new NotAuthorizedException();
@@ -269,8 +269,8 @@ namespace LanguageFolderCleaner
             var httpContent = new StringContent(reqInput);
             httpContent.Headers.ContentType = new System.Net.Http.Headers.MediaTypeHeaderValue("application/json");
             string url = $"{baseUrl}/api/v1/auth/refresh-token";
-            string req = PostHttpContent(url, httpContent);
-            AuthRefreshOutput resp = JsonSerializer.Deserialize<AuthRefreshOutput>(req);
+            string respContent = PostHttpContent(url, httpContent);
+            AuthRefreshOutput resp = JsonSerializer.Deserialize<AuthRefreshOutput>(respContent);
 
             adminAuthToken = resp.accessToken;
             adminRefreshToken = resp.refreshToken;
