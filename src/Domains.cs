@@ -11,7 +11,7 @@ namespace LanguageFolderCleaner
         public string name { get; set; }
 
         /// <summary>
-        /// Whether or not the domain is disabled
+        /// Whether or not the domain is enabled
         /// </summary>
         public bool isEnabled { get; set; }
 
@@ -56,7 +56,6 @@ namespace LanguageFolderCleaner
         /// Limit the number of results
         /// </summary>
         #region take
-        /// <summary>Limit the number of results.</summary>
         public int take { get; set; } = -1;
         #endregion
 

@@ -32,7 +32,6 @@ namespace LanguageFolderCleaner
         /// Limit the number of results
         /// </summary>
         #region take
-        /// <summary>Limit the number of results.</summary>
         public int take { get; set; } = -1;
         #endregion
 

@@ -23,7 +23,7 @@ namespace LanguageFolderCleaner
             => new ReadOnlyDictionaryWrapper<string, CaseInsensitiveStringDictionary<string, string>, IReadOnlyDictionary<string, string>>(_translations);
 
         /// <summary>
-        /// Fot <see cref="TranslationHelper"/>.
+        /// For <see cref="TranslationHelper"/>.
         /// </summary>
         public IReadOnlyDictionary<string, IReadOnlyList<string>> AlternateTranslations
             => new ReadOnlyDictionaryWrapper<string, List<string>, IReadOnlyList<string>>(_altTranslations);
