@@ -5,10 +5,6 @@ namespace LanguageFolderCleaner
 {
     internal class Program
     {
-        private string targetUrl;
-        private string username;
-        private string password;
-
         private static void Main(string[] args)
         {
             try
